@@ -7,11 +7,6 @@ using Cvte.Windows.Input;
 
 namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard;
 
-public interface IModeInputSourceWithNotify : IModeInputSource
-{
-    event EventHandler<InputNotifyDataEventArgs>? InputNotify;
-}
-
 /// <summary>
 /// This feeds hardware touches into the drawing board and also raises a plain notification for each
 /// one.

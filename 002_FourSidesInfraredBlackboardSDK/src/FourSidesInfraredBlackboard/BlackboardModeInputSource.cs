@@ -13,7 +13,7 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
     /// Turns raw device touches into board input events and into notifications for websocket
     /// clients.
     /// </summary>
-    public class BlackboardModeInputSource : IModeInputSourceWithNotify
+    public class BlackboardModeInputSource : IModeInputSourceWithNotify, IModeHitTestProvider
     {
         readonly Blackboard _blackboard;
         StylusPointDescription? _stylusPointDescription;

@@ -33,11 +33,11 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard
                 UsbId? mcuId = McuHunter.GetOrFindMcu();
                 if (mcuId != null)
                 {
-                    if (mcuId.Pid == 0xF30 && mcuId.Vid == 0x1FF7)
+                    if (mcuId.Pid == 0xF50 && mcuId.Vid == 0x1FF7)
                     {
                         CurrentDeviceType = BlackboardDeviceType.FourSidesInfraredV2;
                     }
-                    else if (mcuId.Pid == 0xF3B && mcuId.Vid == 0x1FF7 || mcuId.Pid == 0xF26 && mcuId.Vid == 0x1FF7)
+                    else if (mcuId.Pid == 0xF33 && mcuId.Vid == 0x1FF7 || mcuId.Pid == 0xF26 && mcuId.Vid == 0x1FF7)
                     {
                         CurrentDeviceType = BlackboardDeviceType.FlatFrogFourSidesInfraredV1;
                     }

@@ -1,6 +1,5 @@
 using Cvte.Windows.Input;
 using Cvte.Paint.Framework;
-using Cvte.Paint.Slides;
 
 using System.Windows;
 using System.Windows.Controls;

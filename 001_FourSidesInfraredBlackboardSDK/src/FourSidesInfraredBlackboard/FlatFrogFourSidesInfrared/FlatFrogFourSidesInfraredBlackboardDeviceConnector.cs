@@ -103,7 +103,7 @@ namespace FourSidesInfraredBlackboardSDK.FourSidesInfraredBlackboard.FlatFrogFou
                     }
                     catch (Exception e)
                     {
-                        Log.Error("[FlatFrogFourSidesInfraredBlackboardDeviceConnector] ReadData error", e);
+                        Program.Logger.Error("[FlatFrogFourSidesInfraredBlackboardDeviceConnector] ReadData error", e);
                     }
                 }
             });
