@@ -62,21 +62,41 @@ public class SDKServiceTests
     }
 
     /// <summary>
-    /// Sends the messages in order on one connection and returns the first answer.
+    /// Sends the messages in order on one connection and returns the first answer. websocket-sharp's
+    /// server drops a connection whose first message comes while it is still opening that connection
+    /// (it calls Delegate.BeginInvoke, which .NET does not support), so a dropped connection is tried
+    /// again.
     /// </summary>
     private static JObject FirstAnswer(Type program, params string[] messages)
     {
-        using var received = new BlockingCollection<string>();
-        using var client = new WebSocket($"ws://{IPAddress.Loopback}:{Ports.GetOrAdd(program, Start)}/");
-        client.OnMessage += (_, e) => received.Add(e.Data);
-        client.Connect();
-        foreach (string message in messages)
+        const string dropped = "";
+        for (int attempt = 1; ; attempt++)
         {
-            client.Send(message);
-        }
+            using var received = new BlockingCollection<string>();
+            using var client = new WebSocket($"ws://{IPAddress.Loopback}:{Ports.GetOrAdd(program, Start)}/");
+            client.OnMessage += (_, e) => received.Add(e.Data);
+            client.OnClose += (_, _) => received.Add(dropped);
+            client.Connect();
+            try
+            {
+                foreach (string message in messages)
+                {
+                    client.Send(message);
+                }
+            }
+            catch (InvalidOperationException) when (attempt < 3)
+            {
+                continue;
+            }
 
-        Assert.True(received.TryTake(out string? answer, TimeSpan.FromSeconds(10)));
-        return JObject.Parse(answer!);
+            Assert.True(received.TryTake(out string? answer, TimeSpan.FromSeconds(10)));
+            if (answer != dropped)
+            {
+                return JObject.Parse(answer!);
+            }
+
+            Assert.True(attempt < 3, "The server dropped the connection three times.");
+        }
     }
 
     /// <summary>

@@ -8,16 +8,11 @@ using Cvte.Windows.Input;
 
 namespace Cvte.Paint.Framework
 {
+    /// <summary>
+    /// A source of board input. The stand-in engine reads nothing from it.
+    /// </summary>
     public interface IModeInputSource
     {
-        event ModeInputEventHandler? InputDown;
-        event ModeInputEventHandler? InputMove;
-        event ModeInputEventHandler? InputHover;
-        event ModeInputEventHandler? InputUp;
-        Slide? Slide { get; }
-        Element? Element { get; }
-        void Attach(UIElement eventSource, Func<UIElement>? gvisetContainer = null);
-        void Detach();
     }
 
     public interface IModeHitTestProvider
