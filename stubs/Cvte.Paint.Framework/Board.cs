@@ -42,11 +42,11 @@ namespace Cvte.Paint.Framework
 
     public class BoardController
     {
-        private readonly List<IModeInputSource> _dataSources = new List<IModeInputSource>();
-
+        /// <summary>
+        /// The stand-in engine reads no input, so the source is not kept.
+        /// </summary>
         public void AddDataSource(IModeInputSource dataSource)
         {
-            _dataSources.Add(dataSource);
         }
     }
 
