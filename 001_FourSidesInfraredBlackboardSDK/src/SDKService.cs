@@ -27,6 +27,12 @@ class SDKService : WebSocketBehavior
     /// </summary>
     private List<string>? _subscribedEvents;
 
+    /// <summary>
+    /// The last event notify sent. Each new one is sent after it, so the client receives the
+    /// events in the order they were raised.
+    /// </summary>
+    private Task _notifyTask = Task.CompletedTask;
+
     protected override void OnClose(CloseEventArgs e)
     {
         BoardWindowManager.InputNotify -= BoardWindowManager_InputNotify;
@@ -76,10 +82,10 @@ class SDKService : WebSocketBehavior
 
     private void HandleSetSubscription(RequestMessage message)
     {
-        // A missing "subscription" key yields null, and the reply then carries code -1. The new
-        // list replaces any earlier one rather than merging with it.
+        // Missing params or a missing "subscription" key yields null, and the reply then carries
+        // code -1. The new list replaces any earlier one rather than merging with it.
         List<string>? subscription =
-            message.Params["subscription"]?.Values<string>().ToList();
+            message.Params?["subscription"]?.Values<string>().ToList();
         if (subscription != null)
         {
             _subscribedEvents = subscription;
@@ -122,13 +128,13 @@ class SDKService : WebSocketBehavior
         if (_subscribedEvents != null && _subscribedEvents.Contains(e.Data!.Event!))
         {
             // Sending on a worker task keeps the UI input thread from waiting on the socket.
-            Task.Run(() =>
+            _notifyTask = _notifyTask.ContinueWith(_ =>
             {
                 Send(JsonConvert.SerializeObject(new EventNotifyMessage()
                 {
                     Data = JObject.FromObject(e.Data)
                 }));
-            });
+            }, TaskScheduler.Default);
         }
     }
 }

@@ -16,18 +16,18 @@ namespace FourSidesInfraredBlackboardSDK
     {
         #region WIN API WaitForSingleObject
 
-        const long DESIRED_ACCESS_MUTEX_ALL_ACCESS = (0x000F0000L | 0x00100000L | 0x0001L);
+        const uint DESIRED_ACCESS_MUTEX_ALL_ACCESS = (0x000F0000 | 0x00100000 | 0x0001);
 
-        const long WAIT_OBJECT_0 = 0x00000000L;
+        const uint WAIT_OBJECT_0 = 0x00000000;
 
         [DllImport("Kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.Winapi, CharSet = CharSet.Unicode)]
-        static extern IntPtr OpenMutexW(long dwDesiredAccess, int bInheritHandle, string lpName);
+        static extern IntPtr OpenMutexW(uint dwDesiredAccess, int bInheritHandle, string lpName);
 
         [DllImport("Kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.Winapi)]
         static extern int ReleaseMutex(IntPtr hEvent);
 
         [DllImport("Kernel32.dll", SetLastError = true, CallingConvention = CallingConvention.Winapi)]
-        static extern long WaitForSingleObject(IntPtr hEvent, long timeout);
+        static extern uint WaitForSingleObject(IntPtr hEvent, uint timeout);
 
         #endregion
 

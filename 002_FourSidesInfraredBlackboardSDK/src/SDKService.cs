@@ -20,6 +20,12 @@ namespace FourSidesInfraredBlackboardSDK
         /// </summary>
         List<string> _subscribedEvents = new List<string>();
 
+        /// <summary>
+        /// The last event notify sent; each new one is sent after it, so the client receives the
+        /// events in the order they were raised.
+        /// </summary>
+        Task _notifyTask = Task.CompletedTask;
+
         public SDKService()
         {
             BoardWindowManager.InputNotify += BoardWindowManager_InputNotify;
@@ -106,11 +112,11 @@ namespace FourSidesInfraredBlackboardSDK
             // Matching is exact and case-sensitive against event names such as down, move and up.
             if (_subscribedEvents.Contains(e.Data!.Event!))
             {
-                Task.Run(() =>
+                _notifyTask = _notifyTask.ContinueWith(_ =>
                 {
                     EventNotifyMessage eventNotify = new EventNotifyMessage() { Data = JObject.FromObject(e.Data)! };
                     Send(JsonConvert.SerializeObject(eventNotify));
-                });
+                }, TaskScheduler.Default);
             }
         }
     }
